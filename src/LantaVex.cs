@@ -222,8 +222,8 @@ namespace SOLRINIX
             // as a successful set, and any other Type counts as a device-side error.
             if (iData.Length > 0 && iData.Type == 0)
             {
-                SetCommRtn(CommRtn.SUCCESS);
                 GetRecvData(iData.Payload, 0, iData.Length);
+                SetCommRtn(CommRtn.SUCCESS);
             }
             else if (iData.Type == 0)
                 SetCommRtn(CommRtn.OPERATOR);
@@ -396,8 +396,8 @@ namespace SOLRINIX
                 case 0xB0:
                     if (iData.Length > 0 && iData.Type == 0)
                     {
-                        SetCommRtn(CommRtn.SUCCESS);
                         ParseInformation(iData);
+                        SetCommRtn(CommRtn.SUCCESS);
                     }
                     break;
                 case 0x80:
@@ -412,8 +412,8 @@ namespace SOLRINIX
                 case 0xB3:
                     if (iData.Length > 0 && iData.Type == 0)
                     {
-                        SetCommRtn(CommRtn.SUCCESS);
                         GetRecvData(iData.Payload, 0, iData.Length);
+                        SetCommRtn(CommRtn.SUCCESS);
                     }
                     else if (iData.Type == 0)
                     {
@@ -667,8 +667,8 @@ namespace SOLRINIX
                 case 0x82:
                     if (iData.Length > 0 && iData.Type == 0)
                     {
-                        SetCommRtn(CommRtn.SUCCESS);
                         ParseInformation(iData);
+                        SetCommRtn(CommRtn.SUCCESS);
                     }
                     break;
                 case 0x22:
@@ -680,8 +680,8 @@ namespace SOLRINIX
                     // 多包应答，数据追加
                     if (iData.Length > 0 && iData.Type == 0)
                     {
-                        SetCommRtn(CommRtn.SUCCESS);
                         AppandRecvData(iData.Payload, 0, iData.Length);
+                        SetCommRtn(CommRtn.SUCCESS);
                     }
                     else if (iData.Type == 0)
                         SetCommRtn(CommRtn.OPERATOR);
@@ -717,8 +717,8 @@ namespace SOLRINIX
                 case 0xD4:
                     if (iData.Length > 0 && iData.Type == 0)
                     {
-                        SetCommRtn(CommRtn.SUCCESS);
                         GetRecvData(iData.Payload, 0, iData.Length);
+                        SetCommRtn(CommRtn.SUCCESS);
                     }
                     break;
                 case 0xE7:
@@ -729,8 +729,8 @@ namespace SOLRINIX
                     // An empty reply leaves the status unchanged, so the wait ends as a timeout.
                     if (iData.Length > 0)
                     {
-                        SetCommRtn(CommRtn.SUCCESS);
                         GetRecvData(iData.Payload, 0, iData.Length);
+                        SetCommRtn(CommRtn.SUCCESS);
                     }
                     break;
                 // These codes are ignored on purpose. The status is left as it was, so the
@@ -791,9 +791,9 @@ namespace SOLRINIX
                 case 0x82:
                     if (iData.Length > 0 && iData.Type == 0)
                     {
-                        SetCommRtn(CommRtn.SUCCESS);
                         GetRecvData(iData.Payload, 0, iData.Length);
                         ParseInformation(iData);
+                        SetCommRtn(CommRtn.SUCCESS);
                     }
                     else if (iData.Type == 0)
                         PassiveCommand.GetInformation(pRcp);
