@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 
 namespace SOLRINIX.Device
 {
@@ -9,15 +8,11 @@ namespace SOLRINIX.Device
     public static class ByteBuilder
     {
         /// <summary>
-        /// Two upper-case hex digits a byte, no separator; the end is clamped to the array. A plain
-        /// loop, quick to compile: the parsers store a reply's data just after setting its status.
+        /// Two upper-case hex digits a byte, no separator; the end is clamped to the array.
         /// </summary>
         public static string ByteArrayToHexString(byte[] iData, int index, int length)
         {
-            StringBuilder hex = new StringBuilder();
-            for (int i = index; i < index + length && i < iData.Length; i++)
-                hex.Append(iData[i].ToString("X2"));
-            return hex.ToString();
+            return Convert.ToHexString(iData, index, Math.Min(length, iData.Length - index));
         }
 
         /// <summary>
