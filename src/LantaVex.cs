@@ -159,9 +159,9 @@ namespace SOLRINIX
         /// <returns>true:表示IP地址格式</returns>
         public bool IsIPv4(string input)
         {
-            // The pattern is anchored only at the end. Each octet allows 0 to 255, and three-digit
+            // The pattern is anchored at both ends. Each octet allows 0 to 255, and three-digit
             // forms starting with 0 or 1, such as "010", are accepted.
-            string pattern = @"(25[0-5]|2[0-4]\d|[0-1]\d{2}|[1-9]?\d)\.(25[0-5]|2[0-4]\d|[0-1]\d{2}|[1-9]?\d)\.(25[0-5]|2[0-4]\d|[0-1]\d{2}|[1-9]?\d)\.(25[0-5]|2[0-4]\d|[0-1]\d{2}|[1-9]?\d)$";
+            string pattern = @"^(25[0-5]|2[0-4]\d|[0-1]\d{2}|[1-9]?\d)\.(25[0-5]|2[0-4]\d|[0-1]\d{2}|[1-9]?\d)\.(25[0-5]|2[0-4]\d|[0-1]\d{2}|[1-9]?\d)\.(25[0-5]|2[0-4]\d|[0-1]\d{2}|[1-9]?\d)$";
             Regex regex = new Regex(pattern);
             return regex.IsMatch(input);
         }
@@ -203,6 +203,7 @@ namespace SOLRINIX
         {
             // 初始化接收数据变量
             this.RecvBytes = new List<byte>();
+            this.RecvString = "";
             // 初始化设备返回状态
             SetCommRtn(CommRtn.TIMEOUT_RECIVE);
             if (ADSio == null || !ADSio.bConnected)
@@ -997,9 +998,8 @@ namespace SOLRINIX
         {
             if (!CheckConnect())
                 return GetCommRtn();
-            // Nothing waits for a reply here, so the result is normally the TIMEOUT_RECIVE set by
-            // CheckConnect, unless a reply was already parsed.
             PassiveCommand.ExitProgarm(aRcp);
+            Delay(20);
             return GetCommRtn();
         }
         public int pSetProgarm()

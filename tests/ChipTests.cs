@@ -47,11 +47,15 @@ namespace SOLRINIX.Tests
         [Fact]
         public void InventoryCollectsEveryTag()
         {
-            Assert.Equal(SUCCESS, mControl.rSend(mControl.rRcp.BuildCmdPacketByte(0xFFFF, 0x32, 0x22, null)));
-            // One frame a tag: the wait ends with the first, the rest follow at once.
-            Thread.Sleep(100);
-            Assert.Equal([.. Epc1, .. Epc2], mControl.RecvBytes);
-            Assert.Equal(Convert.ToHexString([.. Epc1, .. Epc2]), mControl.RecvString);
+            // Each inventory's reply replaces the one before.
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.Equal(SUCCESS, mControl.rSend(mControl.rRcp.BuildCmdPacketByte(0xFFFF, 0x32, 0x22, null)));
+                // One frame a tag: the wait ends with the first, the rest follow at once.
+                Thread.Sleep(100);
+                Assert.Equal([.. Epc1, .. Epc2], mControl.RecvBytes);
+                Assert.Equal(Convert.ToHexString([.. Epc1, .. Epc2]), mControl.RecvString);
+            }
         }
     }
 }

@@ -62,6 +62,8 @@ namespace SOLRINIX.Tests
             Assert.True(mControl.IsIPv4("127.0.0.1"));
             Assert.False(mControl.IsIPv4("1.2.3"));
             Assert.False(mControl.IsIPv4("1.2.3.256"));
+            Assert.False(mControl.IsIPv4("999.1.2.3"));
+            Assert.False(mControl.IsIPv4("x1.2.3.4"));
         }
 
         [Fact]

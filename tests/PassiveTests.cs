@@ -124,7 +124,8 @@ namespace SOLRINIX.Tests
             Assert.Equal(OPERATOR, mControl.pRemote(1, 2));
             Assert.Equal(OPERATOR, mControl.pSetProgarm());
             Assert.Equal(OPERATOR, mControl.pSetKeyboard());
-            Assert.Equal(new byte[] { 0x8F, 0x8D, 0xBB, 0x30, 0x30 }, codes);
+            Assert.Equal(OPERATOR, mControl.pExitProgarm());
+            Assert.Equal(new byte[] { 0x8F, 0x8D, 0xBB, 0x30, 0x30, 0x30 }, codes);
         }
 
         [Fact]
