@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SOLRINIX.Stubs;
 using Xunit;
 using static SOLRINIX.Tests.StandIn;
 
@@ -9,30 +8,10 @@ namespace SOLRINIX.Tests
     /// <summary>
     /// Every active job, through ActiveXANET against the stand-in.
     /// </summary>
-    public class ActiveTests : IDisposable
+    public class ActiveTests : StandInTests<ActiveXANET>
     {
-        readonly ReaderStandIn mReader = New('A');
-        readonly ActiveXANET mControl = new ActiveXANET();
-        byte[] mData;
-
-        public ActiveTests()
+        public ActiveTests() : base('A')
         {
-            Assert.True(mControl.Connect("127.0.0.1", mReader.ListenTcp(0)));
-        }
-
-        public void Dispose()
-        {
-            mControl.DisConnect();
-            mReader.Stop();
-        }
-
-        [Fact]
-        public void InformationReportsTheReader()
-        {
-            int address = 0;
-            string version = "", mode = "";
-            Assert.Equal(SUCCESS, mControl.Information(ref address, ref version, ref mode));
-            Assert.Equal((1, "V1.00", "A"), (address, version, mode));
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using SOLRINIX.Stubs;
 using Xunit;
 using static SOLRINIX.Tests.StandIn;
 
@@ -9,39 +8,19 @@ namespace SOLRINIX.Tests
     /// <summary>
     /// Every chip-module job, through ActiveXRNET against the stand-in.
     /// </summary>
-    public class ChipTests : IDisposable
+    public class ChipTests : StandInTests<ActiveXRNET>
     {
-        readonly ReaderStandIn mReader = New('R');
-        readonly ActiveXRNET mControl = new ActiveXRNET();
-
-        public ChipTests()
+        public ChipTests() : base('R')
         {
-            Assert.True(mControl.Connect("127.0.0.1", mReader.ListenTcp(0)));
-        }
-
-        public void Dispose()
-        {
-            mControl.DisConnect();
-            mReader.Stop();
-        }
-
-        [Fact]
-        public void InformationReportsTheReader()
-        {
-            int address = 0;
-            string version = "", mode = "";
-            Assert.Equal(SUCCESS, mControl.Information(ref address, ref version, ref mode));
-            Assert.Equal((1, "V1.00", "R"), (address, version, mode));
         }
 
         [Fact]
         public void ConfigSetThenGet()
         {
-            byte[] data = null;
             Assert.Equal(OPERATOR, mControl.rSetConfig(new byte[] { 3 }));
-            Assert.Equal(SUCCESS, mControl.rGetConfig(ref data));
-            Assert.Equal(20, data.Length);
-            Assert.Equal(new byte[] { 3, 0, 2, 30 }, data[..4]);
+            Assert.Equal(SUCCESS, mControl.rGetConfig(ref mData));
+            Assert.Equal(20, mData.Length);
+            Assert.Equal(new byte[] { 3, 0, 2, 30 }, mData[..4]);
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SOLRINIX.Stubs;
 using Xunit;
 using static SOLRINIX.Tests.StandIn;
 
@@ -9,36 +8,16 @@ namespace SOLRINIX.Tests
     /// <summary>
     /// Every passive job, through ActiveXPNET against the stand-in.
     /// </summary>
-    public class PassiveTests : IDisposable
+    public class PassiveTests : StandInTests<ActiveXPNET>
     {
-        readonly ReaderStandIn mReader = New('P');
-        readonly ActiveXPNET mControl = new ActiveXPNET();
-        byte[] mData;
-
-        public PassiveTests()
+        public PassiveTests() : base('P')
         {
-            Assert.True(mControl.Connect("127.0.0.1", mReader.ListenTcp(0)));
-        }
-
-        public void Dispose()
-        {
-            mControl.DisConnect();
-            mReader.Stop();
         }
 
         [Fact]
         public void ConnectRefusesATextThatIsNotAnAddress()
         {
             Assert.False(new ActiveXPNET().Connect("reader.local", 6000));
-        }
-
-        [Fact]
-        public void InformationReportsTheReader()
-        {
-            int address = 0;
-            string version = "", mode = "";
-            Assert.Equal(SUCCESS, mControl.Information(ref address, ref version, ref mode));
-            Assert.Equal((1, "V1.00", "P"), (address, version, mode));
         }
 
         [Fact]

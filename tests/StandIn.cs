@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using SOLRINIX.Device;
 using SOLRINIX.Stubs;
+using Xunit;
 
 namespace SOLRINIX.Tests
 {
@@ -25,6 +26,39 @@ namespace SOLRINIX.Tests
         public static ReaderStandIn New(char mode)
         {
             return new ReaderStandIn(mode, 1, new List<byte[]> { Epc1, Epc2 }, new List<byte[]> { Iso6b }, new List<byte[]> { Card1, Card2 });
+        }
+    }
+
+    /// <summary>
+    /// A control of type T connected over the network to a stand-in of its kind, for each test.
+    /// </summary>
+    public abstract class StandInTests<T> : IDisposable where T : LantaVex, new()
+    {
+        readonly string mMode;
+        protected readonly ReaderStandIn mReader;
+        protected readonly T mControl = new T();
+        protected byte[] mData;
+
+        protected StandInTests(char mode)
+        {
+            mMode = mode.ToString();
+            mReader = StandIn.New(mode);
+            Assert.True(((dynamic)mControl).Connect("127.0.0.1", mReader.ListenTcp(0)));
+        }
+
+        public void Dispose()
+        {
+            mControl.DisConnect();
+            mReader.Stop();
+        }
+
+        [Fact]
+        public void InformationReportsTheReader()
+        {
+            int address = 0;
+            string version = "", mode = "";
+            Assert.Equal(StandIn.SUCCESS, mControl.Information(ref address, ref version, ref mode));
+            Assert.Equal((1, "V1.00", mMode), (address, version, mode));
         }
     }
 }
