@@ -177,11 +177,13 @@ namespace SOLRINIX.Stubs
                         return Ids(this.mCards, p.Length == 0 ? 1 : p[0]);
                     return InField(this.mCards, p) ? new byte[0] : null;
                 case 0x12:
-                    return Memory("12-" + p[0], this.mEpcs.Count > 0, set, p[1] * 2, p[2] * 2, p.Skip(3).ToArray());
+                    return Memory("12-" + p[0], set, p[1] * 2, p[2] * 2, p.Skip(3).ToArray());
                 case 0x02:
-                    return Memory("02", this.mIso6bs.Count > 0, set, p[0], p[1], p.Skip(2).ToArray());
+                    return Memory("02", set, p[0], p[1], p.Skip(2).ToArray());
                 case 0xB4:
-                    return Memory("B4-" + Convert.ToHexString(p, 0, 4), InField(this.mCards, p), set, p[4], p[5], p.Skip(6).ToArray());
+                    if (!InField(this.mCards, p))
+                        return null;
+                    return Memory("B4-" + Convert.ToHexString(p, 0, 4), set, p[4], p[5], p.Skip(6).ToArray());
                 default:
                     // Stored settings, under the code and its K key bytes.
                     int k = (code == 0x81 || code == 0xB2 || code == 0xB5) ? 1 : 0;
@@ -208,10 +210,8 @@ namespace SOLRINIX.Stubs
         /// <summary>
         /// Reads or writes 256 zeroed bytes kept under the key; past the end is refused.
         /// </summary>
-        byte[] Memory(string key, bool present, bool set, int start, int length, byte[] data)
+        byte[] Memory(string key, bool set, int start, int length, byte[] data)
         {
-            if (!present)
-                return null;
             if (!this.mMemories.TryGetValue(key, out byte[] memory))
                 this.mMemories[key] = memory = new byte[256];
             if (!set)
