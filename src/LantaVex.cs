@@ -29,15 +29,15 @@ namespace SOLRINIX
         }
         private void aRcp_RxRspParsed(object sender, ProtocolEventArg e)
         {
-            // The public RxRspParsed event is raised only for the protocol that matches the
-            // current Type. The response is always parsed, so the status still updates for any
-            // protocol wired to a transport.
+            // The public RxRspParsed event is raised, and the response parsed, only for the
+            // protocol that matches the current Type: a transport can be wired to more than one.
             if (RxRspParsed != null)
             {
                 if (mType == 2) 
                     RxRspParsed(sender, e);
             }
-            __aParseRsp(e.Protocol);
+            if (mType == 2)
+                __aParseRsp(e.Protocol);
         }
         private void pRcp_RxRspParsed(object sender, ProtocolEventArg e)
         {
@@ -46,7 +46,8 @@ namespace SOLRINIX
                 if (mType == 0) 
                     RxRspParsed(sender, e);
             }
-            __pParseRsp(e.Protocol);
+            if (mType != 1 && mType != 2)
+                __pParseRsp(e.Protocol);
         }
         private void rRcp_RxRspParsed(object sender, ProtocolEventArg e)
         {
@@ -55,7 +56,8 @@ namespace SOLRINIX
                 if (mType == 1) 
                     RxRspParsed(sender, e);
             }
-            __rParseRsp(e.Protocol);
+            if (mType == 1)
+                __rParseRsp(e.Protocol);
         }
         public event EventHandler<ConnectEventArg> StatusConnected;
         public event EventHandler<ProtocolEventArg> RxRspParsed;
@@ -272,8 +274,7 @@ namespace SOLRINIX
             //类内部的逻辑通过外部直接调用的连接方法进行存放
             mHostOrCom = hostOrCom;
             mBaudOrPort = baudOrPort;
-            // The transport is rebuilt only when one exists. If ADSio is null on entry, the old
-            // host and port are stored, but ConnectLocal has nothing to open.
+            // The old transport is closed and a new one is built from the text.
             if (ADSio != null)
             {
                 if (ADSio.bConnected)
@@ -300,7 +301,11 @@ namespace SOLRINIX
                     ADSio.StatusConnected += mStatusConnected;
                 }
                 else
+                {
+                    // A text that picks no transport leaves the default serial one, unopened.
+                    ADSio = new ADCom();
                     return false;
+                }
             }
 
             Type = type;
@@ -418,11 +423,11 @@ namespace SOLRINIX
                     }
                     else if (iData.Type == 0)
                     {
-                        SetCommRtn(CommRtn.OPERATOR);
                         // The two address bytes are little-endian: bytes 0x34 and 0x12 give
                         // 0x1234.
                         aRcp.Address = iData.Address[0] | iData.Address[1] << 8;
                         Address = iData.Address[0] | iData.Address[1] << 8;
+                        SetCommRtn(CommRtn.OPERATOR);
                     }
                     break;
                 default:
@@ -1104,9 +1109,9 @@ namespace SOLRINIX
                 }
                 catch { }
 
-                // Only the protocol object for the chosen type gets the current transport: 1 is
-                // the chip protocol, 2 the active one, and anything else the passive one. The
-                // other two keep whatever Sio they had before.
+                // The protocol object for the chosen type gets the current transport: 1 is the chip
+                // protocol, 2 the active one, and anything else the passive one, whose system
+                // commands go out through aRcp, so aRcp gets it too. The others keep their Sio.
                 switch (mType)
                 {
                     case 1: rRcp.Sio = ADSio;
@@ -1114,6 +1119,7 @@ namespace SOLRINIX
                     case 2: aRcp.Sio = ADSio;
                         break;
                     default: pRcp.Sio = ADSio;
+                        aRcp.Sio = ADSio;
                         break;
                 }
                 try

@@ -92,6 +92,10 @@ namespace SOLRINIX.Tests
         [Fact]
         public void TcpipSetThenGet()
         {
+            // The types set before stay wired to the line; only the active protocol parses.
+            mControl.Type = 0;
+            mControl.Type = 1;
+            mControl.Type = 2;
             Assert.Equal(OPERATOR, mControl.aSetTcpip(new byte[] { 4, 3, 2, 1 }));
             Assert.Equal(SUCCESS, mControl.aGetTcpip(ref mData));
             Assert.Equal(new byte[] { 4, 3, 2, 1 }, mData);

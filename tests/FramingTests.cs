@@ -5,7 +5,7 @@ using System.Threading;
 using SOLRINIX.Device;
 using Xunit;
 
-// The controls share one sending transport (ADRcp), so tests run one at a time.
+// The serial tests share their paths, so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace SOLRINIX.Tests

@@ -37,6 +37,8 @@ namespace SOLRINIX.Tests
             Assert.False(mControl.IsConnected);
             Assert.Equal(new[] { true, false }, status);
             Assert.False(mControl.Connect("reader.local", mPort, 0));
+            Assert.True(mControl.Connect("127.0.0.1", mPort, 0));
+            mControl.DisConnect();
         }
 
         [Fact]
@@ -50,9 +52,12 @@ namespace SOLRINIX.Tests
             byte[] data = null;
             Assert.Equal(SUCCESS, mControl.Information(ref address, ref version, ref mode));
             Assert.Equal(0, mControl.Type);
-            // Both protocols now receive; only the passive one raises the event.
+            // Both protocols now receive; only the passive one raises the event and parses.
             Assert.Equal(GETSET, mControl.pGetConfig(ref data));
             Assert.Equal(new object[] { mControl.aRcp, mControl.pRcp }, senders);
+            Assert.Equal(OPERATOR, mControl.pSetTcpip(new byte[] { 1, 2 }));
+            Assert.Equal(SUCCESS, mControl.pGetTcpip(ref data));
+            Assert.Equal(new byte[] { 1, 2 }, data);
             mControl.DisConnect();
         }
 

@@ -96,6 +96,8 @@ namespace SOLRINIX.Tests
         [Fact]
         public void SystemCommandsAreConfirmed()
         {
+            // A control created later has a line of its own: these still go out on this one.
+            new ActiveXANET();
             List<byte> codes = new List<byte>();
             mControl.RxRspParsed += (s, e) => codes.Add(e.Protocol.Code);
             Assert.Equal(OPERATOR, mControl.pReset());

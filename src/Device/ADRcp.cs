@@ -17,9 +17,6 @@ namespace SOLRINIX.Device
         const int HEADER_LENGTH = 6;       // start, address (2), code, type, length
         #endregion
 
-        // The transport most recently handed to any ADRcp: objects whose own Sio is not set or
-        // not connected send on it.
-        static ADSio mLastSio;
         ADSio mSio;
         readonly List<byte> mRxBuffer = new List<byte>();
 
@@ -44,18 +41,14 @@ namespace SOLRINIX.Device
                     this.mSio.BytesReceived -= Sio_BytesReceived;
                 this.mSio = value;
                 if (value != null)
-                {
                     value.BytesReceived += Sio_BytesReceived;
-                    mLastSio = value;
-                }
             }
         }
 
         #region 发送
         public bool SendBytePkt(byte[] iData)
         {
-            ADSio sio = (this.mSio != null && this.mSio.bConnected) ? this.mSio : mLastSio;
-            return sio != null && sio.bConnected && sio.Send(iData);
+            return this.mSio != null && this.mSio.bConnected && this.mSio.Send(iData);
         }
 
         public byte[] BuildCmdPacketByte(int address, byte type, byte code, byte[] payload)
