@@ -121,7 +121,7 @@ namespace SOLRINIX
         /// <param name="rtn">协议返回值</param>
         void SetCommRtn(CommRtn rtn)
         {
-            this.mCommRtn = (CommRtn) rtn;
+            this.mCommRtn = rtn;
         }
         /// <summary>
         /// 获得通信返回值
@@ -771,9 +771,9 @@ namespace SOLRINIX
             }
             if (!CheckConnect())
                 return GetCommRtn();
-            // The packet is built by hand with bytes 0x31 and 0xE1, and the get variant below uses
-            // 0x32 with no payload. The reply is then handled in the 0xE1 branch of __rParseRsp.
-            rRcp.SendBytePkt(rRcp.BuildCmdPacketByte(rRcp.Address, (byte)0x31, (byte)0xE1, config));
+            // The packet is built by hand as a set of code 0xE1, and the get variant below as a get
+            // with no payload. The reply is then handled in the 0xE1 branch of __rParseRsp.
+            rRcp.SendBytePkt(rRcp.BuildCmdPacketByte(rRcp.Address, ADRcp.TYPE_SET, 0xE1, config));
             Delay(20);
             return GetCommRtn();
         }
@@ -781,7 +781,7 @@ namespace SOLRINIX
         {
             if (!CheckConnect())
                 return GetCommRtn();
-            rRcp.SendBytePkt(rRcp.BuildCmdPacketByte(rRcp.Address, (byte)0x32, (byte)0xE1, (byte[])null));
+            rRcp.SendBytePkt(rRcp.BuildCmdPacketByte(rRcp.Address, ADRcp.TYPE_GET, 0xE1, null));
             Delay(20);
             if (mCommRtn == CommRtn.SUCCESS)
                 oData = RecvBytes.ToArray();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using SOLRINIX.Device;
 using Xunit;
 using static SOLRINIX.Tests.StandIn;
 
@@ -104,7 +105,7 @@ namespace SOLRINIX.Tests
         [Fact]
         public void SendPassesARawFrame()
         {
-            Assert.Equal(SUCCESS, mControl.aSend(mControl.aRcp.BuildCmdPacketByte(0xFFFF, 0x32, 0xA4, null)));
+            Assert.Equal(SUCCESS, mControl.aSend(mControl.aRcp.BuildCmdPacketByte(0xFFFF, ADRcp.TYPE_GET, 0xA4, null)));
             Assert.Equal(Card1, mControl.RecvBytes);
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using SOLRINIX.Device;
 using Xunit;
 using static SOLRINIX.Tests.StandIn;
 
@@ -29,7 +30,7 @@ namespace SOLRINIX.Tests
             // Each inventory's reply replaces the one before.
             for (int i = 0; i < 2; i++)
             {
-                Assert.Equal(SUCCESS, mControl.rSend(mControl.rRcp.BuildCmdPacketByte(0xFFFF, 0x32, 0x22, null)));
+                Assert.Equal(SUCCESS, mControl.rSend(mControl.rRcp.BuildCmdPacketByte(0xFFFF, ADRcp.TYPE_GET, 0x22, null)));
                 // One frame a tag: the wait ends with the first, the rest follow at once.
                 Thread.Sleep(100);
                 Assert.Equal([.. Epc1, .. Epc2], mControl.RecvBytes);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using SOLRINIX.Device;
 using Xunit;
 using static SOLRINIX.Tests.StandIn;
 
@@ -112,7 +113,7 @@ namespace SOLRINIX.Tests
         [Fact]
         public void SendPassesARawFrame()
         {
-            Assert.Equal(SUCCESS, mControl.pSend(mControl.pRcp.BuildCmdPacketByte(0xFFFF, 0x32, 0x01, null)));
+            Assert.Equal(SUCCESS, mControl.pSend(mControl.pRcp.BuildCmdPacketByte(0xFFFF, ADRcp.TYPE_GET, 0x01, null)));
             Assert.Equal(Iso6b, mControl.RecvBytes);
         }
 
