@@ -1137,11 +1137,11 @@ namespace SOLRINIX
             {
                 // Returns 0 for serial, 1 for network and 2 for USB, with 0 for anything else. A
                 // null ADSio throws.
-                if (ADSio.GetType().ToString() == new ADCom().GetType().ToString())
+                if (ADSio.GetType().ToString() == typeof(ADCom).ToString())
                     return 0;
-                else if (ADSio.GetType().ToString() == new ADNet().GetType().ToString())
+                else if (ADSio.GetType().ToString() == typeof(ADNet).ToString())
                     return 1;
-                else if (ADSio.GetType().ToString() == new ADUsb().GetType().ToString())
+                else if (ADSio.GetType().ToString() == typeof(ADUsb).ToString())
                     return 2;
                 return 0;
             }
