@@ -364,19 +364,13 @@ namespace SOLRINIX
             switch (Type)
             {
                 case 0:
-                    if (pRcp.SendBytePkt(PassiveRcp.GetInformation()))
-                    {
-                    }
+                    pRcp.SendBytePkt(PassiveRcp.GetInformation());
                     break;
                 case 1:
-                    if (rRcp.SendBytePkt(PassiveRcp.GetInformation()))
-                    {
-                    }
+                    rRcp.SendBytePkt(PassiveRcp.GetInformation());
                     break;
                 case 2:
-                    if (aRcp.SendBytePkt(PassiveRcp.GetInformation()))
-                    {
-                    }
+                    aRcp.SendBytePkt(PassiveRcp.GetInformation());
                     break;
             }
             // This waits about 500 ms. The outputs are written only on SUCCESS, which is set when
